@@ -35,4 +35,8 @@ public class Logo : RGMonoBehaviour {
 
 		iTween.ValueTo(gameObject, myTween);
 	}
+
+	private void OnColorUpdated(Color color) {
+		sprite.color = color;
+	}
 }

@@ -1,0 +1,5 @@
+public enum AudioTypes
+{
+	Error,
+	UnlockCar
+}

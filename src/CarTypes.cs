@@ -1,0 +1,7 @@
+public enum CarTypes
+{
+	Normal,
+	LightningCar,
+	PinkCar,
+	RetroCar
+}

@@ -1,0 +1,8 @@
+public enum CarUnlockType
+{
+	WithRubies,
+	VideoWatch,
+	DailyReward,
+	LikeSocial,
+	VIP
+}

@@ -1,0 +1,9 @@
+namespace GarnoNo.Popup
+{
+	/// <summary>
+	/// Shown while a store call is in progress.
+	/// </summary>
+	public class PopupLoading : PopupBase
+	{
+	}
+}

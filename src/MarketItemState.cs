@@ -1,0 +1,6 @@
+public enum MarketItemState
+{
+	Locked,
+	Unlocked,
+	Selected
+}
