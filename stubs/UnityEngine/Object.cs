@@ -93,7 +93,7 @@ namespace UnityEngine
 			}
 			if (value is Delegate d)
 			{
-				return Delegate.Combine( d.GetInvocationList().Select( one => one.Target != null && map.TryGetValue( one.Target, out var target )
+				return Delegate.Combine( d.GetInvocationList().Select( one => Remap( one.Target, map ) is object target && target != one.Target
 					? Delegate.CreateDelegate( one.GetType(), target, one.Method ) : one ).ToArray() );
 			}
 			if (value is Array array)
@@ -108,10 +108,13 @@ namespace UnityEngine
 				foreach (var item in list) copy.Add( Remap( item, map ) );
 				return copy;
 			}
-			if (value.GetType().IsClass && value.GetType().IsDefined( typeof( SerializableAttribute ), false ) && value.GetType().Assembly != typeof( object ).Assembly)
+			var kind = value.GetType();
+			if (kind.IsClass && kind.Assembly != typeof( object ).Assembly
+				&& (kind.IsDefined( typeof( SerializableAttribute ), false ) || kind.IsDefined( typeof( System.Runtime.CompilerServices.CompilerGeneratedAttribute ), false )))
 			{
-				// Serialized plain classes (a UnityEvent and its listeners, settings) are copied too.
-				var copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject( value.GetType() );
+				// Serialized plain classes (a UnityEvent and its listeners, settings) are copied too, and
+				// so are the captures of a listener's lambda, as Unity's persistent listeners follow the copy.
+				var copy = map[value] = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject( kind );
 				for (var type = value.GetType(); type != typeof( object ); type = type.BaseType)
 				{
 					foreach (var field in type.GetFields( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly ))
