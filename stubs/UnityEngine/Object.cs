@@ -159,7 +159,6 @@ namespace UnityEngine
 		{
 			foreach (var go in root.Tree())
 			{
-				if (!go.activeSelfFlag) continue;
 				if (!active) EngineLoop.StopCoroutines( go );
 				foreach (var behaviour in go.components.OfType<Behaviour>().ToList())
 				{
