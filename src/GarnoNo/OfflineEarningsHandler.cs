@@ -272,7 +272,7 @@ namespace GarnoNo
             }
             else
             {
-                Debug.LogWarning( "OnCollectButtonPress not assigned!" );
+                Debug.LogWarning( "OnCollectDoubleButtonPress not assigned!" );
             }
         }
 
