@@ -40,8 +40,8 @@ public class MainScene
 
 	public MainScene()
 	{
+		// The store catalogue: the remove-ads price (a product missing from it costs nothing).
 		UnityEngine.Purchasing.StandardPurchasingModule.Catalogue["removeads"] = 2.99m;
-		UnityEngine.Purchasing.StandardPurchasingModule.Catalogue["com.selritia.slingdriftcar.vip"] = 4.99m;
 
 		var scene = new GameObject( "Scene" );
 		scene.SetActive( false );
