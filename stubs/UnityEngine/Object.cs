@@ -289,11 +289,6 @@ namespace UnityEngine
 			return coroutine;
 		}
 
-		public void StopAllCoroutines()
-		{
-			EngineLoop.coroutines.RemoveAll( c => c.owner == this );
-		}
-
 		public void Invoke( string methodName, float time )
 		{
 			StartCoroutine( InvokeLater( methodName, time ) );

@@ -13,7 +13,7 @@ namespace UnityEngine
 		public static void LogWarning( object message ) { Console.WriteLine( "Warning: " + message ); }
 	}
 
-	public enum RuntimePlatform { Android, IPhonePlayer, OSXEditor, WindowsEditor }
+	public enum RuntimePlatform { Android, IPhonePlayer }
 
 	public static class Application
 	{
@@ -61,7 +61,6 @@ namespace UnityEngine
 		public static string GetString( string key, string defaultValue = "" ) { return Values.TryGetValue( key, out var v ) ? v : defaultValue; }
 		public static int GetInt( string key, int defaultValue = 0 ) { return int.TryParse( GetString( key, null ), out var v ) ? v : defaultValue; }
 		public static void SetInt( string key, int value ) { SetString( key, value.ToString() ); }
-		public static bool HasKey( string key ) { return Values.ContainsKey( key ); }
 
 		public static void SetString( string key, string value )
 		{
@@ -75,7 +74,7 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static void Save()
+		private static void Save()
 		{
 			Directory.CreateDirectory( Application.persistentDataPath );
 			File.WriteAllLines( FilePath, Values.Select( p => p.Key + "\t" + p.Value ) );
@@ -98,7 +97,7 @@ namespace UnityEngine
 		public int width, height;
 	}
 
-	public enum TextureFormat { RGB24, ARGB32 }
+	public enum TextureFormat { RGB24 }
 
 	public class Texture2D : Texture
 	{
@@ -143,10 +142,7 @@ namespace UnityEngine
 	public class Sprite : Object { }
 	public class AudioClip : Object { }
 
-	public class CanvasGroup : Component
-	{
-		public float alpha = 1;
-	}
+	public class CanvasGroup : Component { }
 
 	public class ParticleSystem : Component { }
 
