@@ -17,6 +17,8 @@ public class LevelChangerUIHandler : GarnoNo.RGMonoBehaviour
 			return;
 		}
 
+		iTween.Stop(gameObject);
+
 		// Starts from the current size so there is no jump, and eases out to 10.5 over 1 second.
 		iTween.ValueTo(gameObject, new System.Collections.Hashtable()
 		{
@@ -42,6 +44,8 @@ public class LevelChangerUIHandler : GarnoNo.RGMonoBehaviour
 		{
 			return;
 		}
+
+		iTween.Stop(gameObject);
 
 		// Eases back in to 8.5 over 1 second.
 		iTween.ValueTo(gameObject, new System.Collections.Hashtable()

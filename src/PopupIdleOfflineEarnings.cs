@@ -20,8 +20,7 @@ public class PopupIdleOfflineEarnings : PopupOfflineEarnings
         while (timer <= animTime)
         {
             float t = timer / animTime;
-            // Lerps in ulong, so amounts above int range count up correctly, unlike the base
-            // class, which converts to int.
+            // Lerps in ulong, so amounts above int range count up correctly.
             var result = Helper.Lerp(startValue,endValue,t);
             if (WillAbbrivate)
             {

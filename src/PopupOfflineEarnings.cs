@@ -32,10 +32,8 @@ public class PopupOfflineEarnings : PopupBase
 	private IEnumerator ShowRoutine()
 	{
 		float animTime = AnimTime;
-		int startValue = 0;
-		// Convert.ToInt32 throws OverflowException when rubyGained is above int.MaxValue, and the
-		// coroutine stops before Collect is re-enabled.
-		int endValue = Convert.ToInt32( rubyGained );
+		ulong startValue = 0;
+		ulong endValue = rubyGained;
 
 		float timer = 0;
 		// With AnimTime of zero or less the loop is skipped and the final value shows at once; a
@@ -43,7 +41,7 @@ public class PopupOfflineEarnings : PopupBase
 		while (timer <= animTime)
 		{
 			float t = timer / animTime;
-			int result = Mathf.RoundToInt( Mathf.Lerp( startValue, endValue, t ) );
+			var result = Helper.Lerp( startValue, endValue, t );
 			if (WillAbbrivate)
 			{
 				amountText.text = result.AbbrivateNum();

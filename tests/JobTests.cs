@@ -127,6 +127,9 @@ public class JobTests : SceneTest
 		Assert.NotNull( scene.MainCamera.renderedTo );
 		scene.BlurImage.gameObject.SetActive( false );
 		Assert.True( scene.MainCamera.enabled && scene.UICamera.enabled );
+		scene.BlurImage.gameObject.SetActive( true );
+		EngineLoop.Run( .2f );
+		Assert.True( shot == null && scene.BlurImage.texture != null );
 	}
 
 	[Fact]
@@ -233,6 +236,16 @@ public class JobTests : SceneTest
 		scene.LevelChanger.AnimateToZoom( 5 );
 		EngineLoop.Run( 2.1f );
 		Assert.Equal( 5f, scene.MainCamera.orthographicSize, 3 );
+		scene.LevelChanger.AnimateToZoom( 12 );
+		EngineLoop.Run( .5f );
+		scene.LevelChanger.TransitionEnd();
+		EngineLoop.Run( 2.1f );
+		Assert.Equal( 8.5f, scene.MainCamera.orthographicSize, 3 );
+		scene.LevelChanger.AnimateToZoom( 5 );
+		EngineLoop.Run( .5f );
+		scene.LevelChanger.TransitionStart();
+		EngineLoop.Run( 2.1f );
+		Assert.Equal( 10.5f, scene.MainCamera.orthographicSize, 3 );
 	}
 
 	[Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using GarnoNo;
 using GarnoNo.Popup;
+using TMPro;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -35,6 +36,21 @@ public class OfflineEarningsRules : SceneTest
 		EngineLoop.Pause( false );
 		Assert.Equal( 1200u, Rubies );
 		Assert.Null( Object.FindObjectOfType<PopupOfflineEarnings>() );
+	}
+
+	[Fact]
+	public void PlainPopupCountsAmountsAboveIntRange()
+	{
+		var popup = MainScene.Add<PopupOfflineEarnings>( new MainScene().Popups, "Plain Popup" );
+		var amount = MainScene.Add<TextMeshProUGUI>( popup.transform, "Amount" );
+		var collect = MainScene.Add<Button>( popup.transform, "Collect" );
+		MainScene.Set( popup, "amountText", amount, "collectButton", collect );
+		popup.Init( 3000000000 );
+		EngineLoop.Run( .5f );
+		Assert.InRange( ulong.Parse( amount.text ), 750000000ul, 2250000000ul );
+		EngineLoop.Run( .6f );
+		Assert.Equal( "3000000000", amount.text );
+		Assert.True( collect.interactable );
 	}
 
 	[Fact]

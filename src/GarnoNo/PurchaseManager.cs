@@ -366,7 +366,7 @@ namespace GarnoNo
                     OnPurchaseCompleted.Invoke(e.purchasedProduct.definition.id);
                 }
                 
-                var price = e.purchasedProduct.metadata.localizedPriceString;
+                var price = e.purchasedProduct.metadata.localizedPrice;
                 var code = e.purchasedProduct.metadata.isoCurrencyCode;
 
                 // For subscriptions, do not track.
@@ -378,9 +378,7 @@ namespace GarnoNo
                 {
                     var Payload = (string)wrapper["Payload"];
                     var ProductId = e.purchasedProduct.definition.id;
-                    double unitPrice = 0;
-                    // A price string that does not parse as a plain number leaves unitPrice at 0.
-                    double.TryParse(price, out unitPrice);
+                    double unitPrice = decimal.ToDouble(price);
 
                     var payload = (Dictionary<string, object>)MiniJson.JsonDecode(Payload);
 
