@@ -88,8 +88,7 @@ namespace GarnoNo
             {
                 DateTime ts = Timestamp;
                 DateTime now = DateTime.UtcNow;
-                DateTime afkTimestamp = now;
-                TimeSpan dif = afkTimestamp.Subtract( ts );
+                TimeSpan dif = now.Subtract( ts );
                 double seconds = dif.TotalSeconds;
                 ulong ret = (seconds > 0) ? (ulong)seconds : 0;
                 ret = (ret <= maximumSecondsAllowed) ? ret : maximumSecondsAllowed;
@@ -193,23 +192,23 @@ namespace GarnoNo
         public void ShowOfflineEarnings()
         {
             ulong seconds = elapsedSeconds;
-            ulong ir = CalculateEarnings( seconds );
+            ulong earnings = CalculateEarnings( seconds );
             
             if (OnCalculationFinish != null)
             {
-               OnCalculationFinish( ir );
+               OnCalculationFinish( earnings );
             }
             else
             {
                 Debug.Log( "OnCalculationFinish not assigned!" );
             }
 
-            if (ir <= 0)
+            if (earnings <= 0)
             {
                 return;
             }
 
-            rubiesToCollect = ir;
+            rubiesToCollect = earnings;
 
 
 
@@ -248,8 +247,7 @@ namespace GarnoNo
                 seconds = CalculationModify( seconds );
             }
 
-            ulong ret = rubiesPerSecond * seconds;
-            return ret;
+            return rubiesPerSecond * seconds;
         }
 
         public void CollectPressed()
