@@ -133,9 +133,8 @@ namespace GarnoNo
         {
             Vector3 startPosition = Input.mousePosition;
             JoystickHead.transform.position = startPosition;
-            Vector3 t = startPosition;
-            rt.position = t;
-            StartPosition = t;
+            rt.position = startPosition;
+            StartPosition = startPosition;
         }
     }
 }
