@@ -160,6 +160,6 @@ public class UIRubyPiece : PoolableObject
 		int side = UnityEngine.Random.Range( 0, 200 ) * ((UnityEngine.Random.Range( 0, 2 ) != 1) ? -1 : 1);
 		int up = UnityEngine.Random.Range( 50, 600 );
 		rigidbody2d.AddForce( new Vector2( side, up ) );
-		rigidbody2d.angularVelocity = (float)UnityEngine.Random.Range( -100, 100 );
+		rigidbody2d.angularVelocity = UnityEngine.Random.Range( -100, 100 );
 	}
 }
