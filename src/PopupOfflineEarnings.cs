@@ -36,8 +36,7 @@ public class PopupOfflineEarnings : PopupBase
 		ulong endValue = rubyGained;
 
 		float timer = 0;
-		// With AnimTime of zero or less the loop is skipped and the final value shows at once; a
-		// zero time never reaches the division below.
+		// With AnimTime below zero the loop is skipped and the final value shows at once.
 		while (timer <= animTime)
 		{
 			float t = timer / animTime;
