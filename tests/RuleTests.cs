@@ -58,8 +58,8 @@ public class OfflineEarningsRules : SceneTest
 	{
 		Assert.Equal( ulong.MaxValue / 2, Helper.Lerp( 0, ulong.MaxValue, .5f ) );
 		Assert.Equal( 10ul, Helper.Lerp( 20, 0, .5f ) );
-		Assert.Equal( "999", 999.AbbrivateNum() );
-		Assert.Equal( "1.5K", 1500.AbbrivateNum() );
+		Assert.Equal( "999", 999ul.AbbrivateNum() );
+		Assert.Equal( "1.5K", 1500ul.AbbrivateNum() );
 		Assert.Equal( "12.3M", 12345678ul.AbbrivateNum() );
 	}
 

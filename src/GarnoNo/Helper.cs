@@ -18,11 +18,6 @@ namespace GarnoNo
 				: from - (ulong)((decimal)(from - to) * (decimal)t);
 		}
 
-		public static string AbbrivateNum( this int num )
-		{
-			return num < 0 ? "-" + ((ulong)-(long)num).AbbrivateNum() : ((ulong)num).AbbrivateNum();
-		}
-
 		/// <summary>
 		/// Short form past a thousand: 1500 gives "1.5K".
 		/// </summary>
